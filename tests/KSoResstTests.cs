@@ -6,6 +6,9 @@ using AppServer;
 using KSoResstBD;
 using Xunit;
 
+//EL System.Configuration DE MONO FALLA SI SE CREAN A LA VEZ HOSTS Y CANALES EN VARIOS HILOS
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     //SERVIDOR DE APLICACION DE PRUEBA EN UN PUERTO LIBRE DE localhost
