@@ -54,12 +54,13 @@ namespace AppServer
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             pDataOUT = null;
-            if (string.IsNullOrEmpty(Texto(pDataIN[0])) || string.IsNullOrEmpty(Texto(pDataIN[1])))
+            string usuarioIN = Convert.ToString(pDataIN[0]);
+            if (string.IsNullOrEmpty(usuarioIN) || string.IsNullOrEmpty(Convert.ToString(pDataIN[1])))
             {
                 pStError = "Usuario y clave son obligatorios";
                 return 1;
             }
-            usuario = Texto(pDataIN[0]);
+            usuario = usuarioIN;
             pDataOUT = new object[] { usuario };
             pStError = "";
             return 0;
