@@ -30,7 +30,11 @@ namespace Example
             object ownerData = null;
             object registros = servidor.AS_GetRecords(args[4], -1, out recsOut, 0, args[5], ref parametros, ref ownerData);
             Console.WriteLine("AS_GetRecords: " + Texto(registros));
-            servidor.EjecutarSQL(new object[] { args[5] }, out datosSalida, out error);
+            if (servidor.EjecutarSQL(new object[] { args[5] }, out datosSalida, out error) == 1)
+            {
+                Console.WriteLine("EjecutarSQL: " + error);
+                return 1;
+            }
             Console.WriteLine("EjecutarSQL: " + Texto(datosSalida));
             servidor.Dispose();
             return 0;

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.ServiceModel;
 using AppServer;
 using KSoResstBD;
@@ -146,8 +147,16 @@ namespace Tests
             Assert.Contains("GenerarRMT([r1, r2, r3])", Servidor.Llamadas());
             object datos;
             string error;
-            Assert.Equal(1, ksoresst.EjecutarSQL(new object[] { "select 2" }, out datos, out error));
+            Assert.Equal(0, ksoresst.EjecutarSQL(new object[] { "select 2" }, out datos, out error));
             Assert.Equal(new object[] { "EjecutarSQL([select 2])" }, datos);
+        }
+
+        [Fact]
+        public void Ejemplo_TerminaEn1SiEjecutarSQLFalla()
+        {
+            MethodInfo main = Assembly.Load("Example").EntryPoint;
+            Assert.Equal(0, main.Invoke(null, new object[] { new[] { "localhost", servidor.Puerto.ToString(), "ana", "clave", "prov", "select 5" } }));
+            Assert.Equal(1, main.Invoke(null, new object[] { new[] { "localhost", servidor.Puerto.ToString(), "ana", "clave", "prov", "" } }));
         }
 
         [Fact]
@@ -202,7 +211,7 @@ namespace Tests
                 servidor.Reiniciar();
                 object datos;
                 string error;
-                Assert.Equal(1, ksoresst.EjecutarSQL(new object[] { "select 4" }, out datos, out error));
+                Assert.Equal(0, ksoresst.EjecutarSQL(new object[] { "select 4" }, out datos, out error));
                 Assert.Equal(new object[] { "EjecutarSQL([select 4])" }, datos);
             }
         }

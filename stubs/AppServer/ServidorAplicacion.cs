@@ -141,8 +141,13 @@ namespace AppServer
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             pDataOUT = new object[] { Registrar("EjecutarSQL", (object)pDataIN) };
+            if (string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
+            {
+                pStError = "El comando SQL esta vacio";
+                return 1;
+            }
             pStError = "";
-            return pDataIN.Length;
+            return 0;
         }
     }
 }
