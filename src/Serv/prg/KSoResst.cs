@@ -12,7 +12,7 @@ namespace KSoResstBD
     [ComVisible(true), Guid("18364DB7-049A-4E23-95A1-FDB763D2FCC7")]
     public interface IKSoResst
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string puerto);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -34,8 +34,8 @@ namespace KSoResstBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        String g_valueA;
-        String g_valueB;
+        String g_host;
+        String g_puerto;
         public KSoResst()
         { }
 
@@ -43,18 +43,18 @@ namespace KSoResstBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<ServiceReference.IKSoResstWCF> wrapper = new ServiceWrapper<ServiceReference.IKSoResstWCF>(valueA, valueB);
+            g_host = host;
+            g_puerto = puerto;
+            ServiceWrapper<ServiceReference.IKSoResstWCF> wrapper = new ServiceWrapper<ServiceReference.IKSoResstWCF>(host, puerto);
             com = wrapper.Channel;
 
         }
