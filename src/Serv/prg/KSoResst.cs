@@ -293,7 +293,7 @@ namespace KSoResstBD
                 object[] pDataIN = (object[])p_data_in;
                 object[] pDataOUT;
                 int iRet = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
-                p_data_out = (object)pDataOUT;
+                p_data_out = pDataOUT;
                 return iRet;
             }
             catch (FaultException e)
@@ -332,7 +332,7 @@ namespace KSoResstBD
             {
                 object[] pDataOUT2;
                 int iRet = com.Generic(data, out pDataOUT2);
-                pDataOUT = (Object)pDataOUT2;
+                pDataOUT = pDataOUT2;
                 return iRet;
             }
             catch (FaultException e)
@@ -410,7 +410,7 @@ namespace KSoResstBD
                 object[] arrprog = (object[])pArrPrograma;
                 object[] pDataOUT2;
                 com.BuscarPathProgramaArreglo(arrprog, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
-                pDataOUT = (Object)pDataOUT2;
+                pDataOUT = pDataOUT2;
             }
             catch (FaultException e)
             {
@@ -488,7 +488,7 @@ namespace KSoResstBD
                 object[] data = (object[])pDataIN;
                 object[] pDataOUT2;
                 int iRet = com.EjecutarSQL(data, out pDataOUT2, out pStError);
-                pDataOUT = (Object)pDataOUT2;
+                pDataOUT = pDataOUT2;
                 return iRet;
             }
             catch (FaultException e)
@@ -501,7 +501,7 @@ namespace KSoResstBD
                 object[] data = (object[])pDataIN;
                 object[] pDataOUT2; ;
                 int iRet = com.EjecutarSQL(data, out pDataOUT2, out pStError);
-                pDataOUT = (Object)pDataOUT2;
+                pDataOUT = pDataOUT2;
                 return iRet;
             }
             catch (TimeoutException)
@@ -510,7 +510,7 @@ namespace KSoResstBD
                 object[] data = (object[])pDataIN;
                 object[] pDataOUT2; ;
                 int iRet = com.EjecutarSQL(data, out pDataOUT2, out pStError);
-                pDataOUT = (Object)pDataOUT2;
+                pDataOUT = pDataOUT2;
                 return iRet;
             }
             catch (Exception e)
@@ -535,7 +535,7 @@ namespace KSoResstBD
                 }
                 else
                 {
-                    ((ICommunicationObject)((IClientChannel)com)).Close();
+                    ((IClientChannel)com).Close();
                 }
             }
         }
