@@ -290,9 +290,8 @@ namespace KSoResstBD
             try
             {
                 g_data_in = p_data_in;
-                object[] pDataIN = (object[])p_data_in;
                 object[] pDataOUT;
-                int iRet = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int iRet = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return iRet;
             }
@@ -407,9 +406,8 @@ namespace KSoResstBD
         {
             try
             {
-                object[] arrprog = (object[])pArrPrograma;
                 object[] pDataOUT2;
-                com.BuscarPathProgramaArreglo(arrprog, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
                 pDataOUT = pDataOUT2;
             }
             catch (FaultException e)
@@ -434,9 +432,7 @@ namespace KSoResstBD
         {
             try
             {
-                object[] data = (object[])pDataIN;
-                int iRet = com.GenerarRMT(data);
-                return iRet;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -460,8 +456,7 @@ namespace KSoResstBD
         {
             try
             {
-                object[] data = (object[])pDataIN;
-                com.AsignaEmpresa(data);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -485,9 +480,8 @@ namespace KSoResstBD
         {
             try
             {
-                object[] data = (object[])pDataIN;
                 object[] pDataOUT2;
-                int iRet = com.EjecutarSQL(data, out pDataOUT2, out pStError);
+                int iRet = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return iRet;
             }
@@ -498,18 +492,16 @@ namespace KSoResstBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] data = (object[])pDataIN;
-                object[] pDataOUT2; ;
-                int iRet = com.EjecutarSQL(data, out pDataOUT2, out pStError);
+                object[] pDataOUT2;
+                int iRet = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return iRet;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] data = (object[])pDataIN;
-                object[] pDataOUT2; ;
-                int iRet = com.EjecutarSQL(data, out pDataOUT2, out pStError);
+                object[] pDataOUT2;
+                int iRet = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return iRet;
             }
