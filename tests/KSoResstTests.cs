@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -17,6 +18,8 @@ namespace Tests
     {
         public readonly int Puerto;
         public ServiceHost Host;
+        //EL SERVICEHOST DE MONO ATIENDE A LO MAS 10 SESIONES A LA VEZ: LA SIGUIENTE ESPERA SIN FIN
+        readonly List<KSoResst> sesiones = new List<KSoResst>();
 
         public Servidor()
         {
@@ -35,6 +38,7 @@ namespace Tests
             string error;
             Assert.Equal(0, ksoresst.ProgramLogin(new object[] { usuario, "clave" }, out datos, out error));
             Assert.Equal(new object[] { usuario }, datos);
+            sesiones.Add(ksoresst);
             return ksoresst;
         }
 
@@ -42,6 +46,12 @@ namespace Tests
         {
             Host.Close();
             Host = ServidorAplicacion.Iniciar(Puerto);
+        }
+
+        public void CerrarSesiones()
+        {
+            sesiones.ForEach(sesion => sesion.Dispose());
+            sesiones.Clear();
         }
 
         public static string[] Llamadas()
@@ -56,13 +66,18 @@ namespace Tests
         }
     }
 
-    public class KSoResstTests : IClassFixture<Servidor>
+    public class KSoResstTests : IClassFixture<Servidor>, IDisposable
     {
         readonly Servidor servidor;
 
         public KSoResstTests(Servidor servidor)
         {
             this.servidor = servidor;
+        }
+
+        public void Dispose()
+        {
+            servidor.CerrarSesiones();
         }
 
         [Fact]
